@@ -169,6 +169,11 @@ namespace Keyfile_editor
 
         private void AddBindingDialog_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // Presses after the dialog has closed must not reach it.
+            foreach (JoystickWrapper.DXDevice device in this.jw.DXDevices)
+            {
+                device.ButtonPressEvent -= new JoystickWrapper.DXDevice.ButtonStateChangedEventHandler(this.device_ButtonPressEvent);
+            }
         }
 
         private void bindingcombinationcombo_SelectedIndexChanged(object sender, EventArgs e)

@@ -312,19 +312,7 @@ namespace Keyfile_editor
                     // Before the items go away, the function-name column on every device binding
                     // linked to them is cleared. Otherwise the device list would still show the
                     // old assignments.
-                    FunctionList.Invoke((MethodInvoker)(() => {
-                            foreach (ListViewItem lvi in FunctionList.Items)
-                            {
-                                KeyfileBinding kb = (KeyfileBinding)lvi.Tag;
-                                if (kb.DeviceBinding != null)
-                                {
-                                    ListViewItem lvic = kb.DeviceBinding.GetListViewItem();
-                                    lvic.SubItems[4].Text = null;
-                                    lvic.SubItems[4].Tag = null;
-                                    lvic.SubItems[4].BackColor = SystemColors.Window;
-                                }
-                            }
-                        }));
+                    FunctionList.Invoke((MethodInvoker)UnmarkDeviceBindings);
 
                 }
                 KeyfileRowList = new List<KeyfileRow>();
@@ -612,6 +600,25 @@ namespace Keyfile_editor
             LoadedFileName = filename;
         }
 
+        /// <summary>
+        /// Clears the function-name column on every device binding linked to a row of the
+        /// function list, so the device list shows no old assignment. Runs on the UI thread.
+        /// </summary>
+        private void UnmarkDeviceBindings()
+        {
+            foreach (ListViewItem lvi in FunctionList.Items)
+            {
+                KeyfileBinding kb = (KeyfileBinding)lvi.Tag;
+                if (kb.DeviceBinding != null)
+                {
+                    ListViewItem lvic = kb.DeviceBinding.GetListViewItem();
+                    lvic.SubItems[4].Text = null;
+                    lvic.SubItems[4].Tag = null;
+                    lvic.SubItems[4].BackColor = SystemColors.Window;
+                }
+            }
+        }
+
         private void an()
         {
             mainform.declutterToolStripMenuItem_CheckStateChanged(mainform.declutterToolStripMenuItem, null);
@@ -797,6 +804,7 @@ namespace Keyfile_editor
             var functionlist = mainform.fd.FunctionReferenceList;
 
             // These calls touch the control directly, so this method must run on the UI thread.
+            UnmarkDeviceBindings();
             FunctionList.Groups.Clear();
             FunctionList.Items.Clear();
             FunctionList.UseWaitCursor = true;
