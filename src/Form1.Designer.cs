@@ -249,7 +249,7 @@ namespace Keyfile_editor
             this.MainMenuStrip = this.menuStrip1;
             this.Name = "Form1";
             this.Text = "Keyfile editor";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Shown += new System.EventHandler(this.Form1_Shown);
             this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.Form1_FormClosed);
             this.menuStrip1.ResumeLayout(false);
             this.menuStrip1.PerformLayout();

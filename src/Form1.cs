@@ -30,9 +30,12 @@ namespace Keyfile_editor
             InitializeComponent();
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        /// <summary>
+        /// Starts the work once the form is shown: only then do other threads see that they must
+        /// invoke on it (under Mono), and find it open when they report a crash.
+        /// </summary>
+        private void Form1_Shown(object sender, EventArgs e)
         {
-            // The form is open now, so a crash report from the reference loader finds it.
             fd = new FunctionDialog(logger);
             fd.BeginInit(this);
             fw = new FunctionWrapper(FunctionList, logger);
@@ -86,6 +89,15 @@ namespace Keyfile_editor
             ph.printDocument1 = new PrintDocument();
             ph.printDocument1.DocumentName = Path.GetFileName(fw.LoadedFileName);
             ph.printDocument1.BeginPrint += ph.OnBeginPrint;
+            // Under Mono a printer's graphics scale shapes but not text from hundredths of an inch,
+            // and clip away text laid out in a rectangle; points scaled to hundredths keep both.
+            if (Type.GetType("Mono.Runtime") != null)
+                ph.printDocument1.PrintPage += delegate(object s, PrintPageEventArgs pe)
+                {
+                    pe.Graphics.PageUnit = GraphicsUnit.Point;
+                    pe.Graphics.ResetTransform();
+                    pe.Graphics.ScaleTransform(0.72f, 0.72f);
+                };
             ph.printDocument1.PrintPage += ph.OnPrintPage;
             ph.printDialog1 = new PrintDialog();
             ph.printDialog1.Document = ph.printDocument1;
@@ -226,7 +238,7 @@ namespace Keyfile_editor
             FuncDescrTB.Text = fref != null ? fref.Long_Description : "";
         }
 
-        private void DeviceList_DoubleClick(object sender, EventArgs e)
+        internal void DeviceList_DoubleClick(object sender, EventArgs e)
         {
             if (DeviceList.SelectedItems.Count == 0) return;
             ListViewItem row = DeviceList.SelectedItems[0].SubItems[4].Tag as ListViewItem;
