@@ -1,0 +1,50 @@
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Keyfile_editor.Tests
+{
+    [Collection("UI")]
+    public class FunctionReferenceTests
+    {
+        private readonly Ui ui;
+
+        public FunctionReferenceTests(Ui ui)
+        {
+            this.ui = ui;
+        }
+
+        [Fact]
+        public void TheReferenceLoadsAndIsSearchedByNameAndDescription()
+        {
+            Form1 form = ui.Open(Ui.Example);
+            ui.Begin(() => form.functionReferenceToolStripMenuItem.PerformClick());
+            FunctionDialog dialog = ui.Dialog<FunctionDialog>();
+            ListBox results = (ListBox)dialog.Controls.Find("SearchLB", true)[0];
+            ComboBox categories = (ComboBox)dialog.Controls.Find("FunctionGroupCB", true)[0];
+
+            Assert.Equal(6, ui.Run(() => categories.Items.Count));
+            ui.Run(() => categories.SelectedItem = "Views");
+            Assert.Equal("Views", ui.Run(() => dialog.treeView1.SelectedNode.Text));
+
+            ui.Run(() => dialog.FunctionNameTB.Text = "flare");
+            Assert.Equal(new[] { "SimDropFlare" }, ui.Run(() => results.Items.Cast<string>().ToArray()));
+            ui.Run(() => dialog.FunctionNameTB.Text = "ejection");
+            Assert.Equal(new[] { "SimEject" }, ui.Run(() => results.Items.Cast<string>().ToArray()));
+
+            ui.Run(() => dialog.treeView1.SelectedNode = form.fd.FunctionReferenceList.Find(f => f.Name == "SimToggleAutopilot").TreeNode);
+            Assert.Equal("Ckpit-Autopilot", ui.Run(() => dialog.Controls.Find("ShortDescTB", true)[0].Text));
+            Assert.Equal("1076", ui.Run(() => dialog.Controls.Find("CkcpitIDTB", true)[0].Text));
+            Assert.Equal("A", ui.Run(() => ((ComboBox)dialog.Controls.Find("AssignedToCB", true)[0]).Text));
+
+            ui.Run(() =>
+            {
+                dialog.FunctionNameTB.Text = "SimMyOwnFunction";
+                ((Button)dialog.Controls.Find("AddCustomBTN", true)[0]).PerformClick();
+            });
+            Assert.Equal("SimMyOwnFunction", ui.Run(() => dialog.SelectedFunction.Name));
+            ui.Run(() => dialog.CancelButton.PerformClick());
+            ui.Close(form);
+        }
+    }
+}
