@@ -87,7 +87,6 @@ namespace Keyfile_editor
             if (fw.KeyfileRowList == null) return;
             PrintHandler ph = new PrintHandler();
             ph.printDocument1 = new PrintDocument();
-            ph.printDocument1.DocumentName = Path.GetFileName(fw.LoadedFileName);
             ph.printDocument1.BeginPrint += ph.OnBeginPrint;
             // Under Mono a printer's graphics scale shapes but not text from hundredths of an inch,
             // and clip away text laid out in a rectangle; points scaled to hundredths keep both.

@@ -137,7 +137,7 @@ namespace Keyfile_editor
                 // Accepts the 0X or 0x prefix; FFFFFFFF reads as -1.
                 return Convert.ToInt32(field, 16);
             }
-            catch (Exception ex) when (ex is FormatException || ex is OverflowException || ex is ArgumentException)
+            catch (Exception)
             {
                 throw new SyntaxException("\"" + field + "\" is not a hexadecimal number.");
             }
