@@ -85,7 +85,7 @@ namespace Keyfile_editor.Tests
             });
             ui.Wait(form);
             Assert.Equal("SimEject -1 0 0X1 2 0X2C 2 1 \"Eject\"", Line(form, 4));
-            Assert.Equal("Ctrl+Z -> Ctrl+Escape", Row(form, "SimEject").BindingName);
+            Assert.Equal("Ctrl+Z -> Ctrl+Escape", MainWindowTests.Row(form, "SimEject").BindingName);
 
             // The pinky shift (button 4) held sends the press of button 6 to the shifted layer.
             dialog = PressInBindingDialog(form, "SimPickle", () =>
@@ -111,11 +111,6 @@ namespace Keyfile_editor.Tests
             Assert.Equal("SimPickle", ui.Run(() => form.jw.FindBinding("Joy1 Shifted Button 6").GetListViewItem().SubItems[4].Text));
             Assert.Equal("", ui.Run(() => form.jw.FindBinding("Joy1 Button 2").GetListViewItem().SubItems[4].Text));
             ui.Close(form);
-        }
-
-        private static KeyfileBinding Row(Form1 form, string function)
-        {
-            return MainWindowTests.Row(form, function);
         }
 
         [Fact]

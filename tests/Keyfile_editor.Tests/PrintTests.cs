@@ -34,11 +34,11 @@ namespace Keyfile_editor.Tests
                 string pdf = Directory.Exists(PdfFolder) ? Directory.GetFiles(PdfFolder).FirstOrDefault(f => File.GetLastWriteTime(f) >= start) : null;
                 if (pdf != null)
                 {
-                    Thread.Sleep(500);
-                    Process pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+                    // A PDF still being written does not read yet.
+                    Process pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "-q \"" + pdf + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
                     string text = pdftotext.StandardOutput.ReadToEnd();
                     pdftotext.WaitForExit();
-                    return text;
+                    if (pdftotext.ExitCode == 0) return text;
                 }
                 Thread.Sleep(100);
             }
