@@ -226,7 +226,7 @@ namespace Keyfile_editor
                         FunctionList.Items.Remove(lvi);
             }
             else if (fw.KeyfileRowList.OfType<KeyfileBinding>().Any(kb => kb.ListViewItem != null && kb.ListViewItem.ListView == null))
-                fw.RebuildFunctionList();
+                Rebuild();
         }
 
         private void FunctionList_SelectedIndexChanged(object sender, EventArgs e)
@@ -263,7 +263,8 @@ namespace Keyfile_editor
         internal void FunctionList_DragDrop(object sender, DragEventArgs e)
         {
             if (!fw.isDraggingBinding) return;
-            ListViewItem target = FunctionList.GetItemAt(FunctionList.PointToClient(new Point(e.X, e.Y)).X, FunctionList.PointToClient(new Point(e.X, e.Y)).Y);
+            Point drop = FunctionList.PointToClient(new Point(e.X, e.Y));
+            ListViewItem target = FunctionList.GetItemAt(drop.X, drop.Y);
             if (target != null && target.Tag.GetType() == typeof(KeyfileBinding))
                 Bind((KeyfileBinding)target.Tag, fw.DraggedBinding, null, KeyfileBinding.ButtonActivateOrDeactivate.Default, "0");
         }
