@@ -15,6 +15,7 @@ namespace Keyfile_editor.Tests
     {
         public static readonly string Example = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../example.key"));
         private Control marshal;
+        private IAsyncResult modal;
 
         public Ui()
         {
@@ -45,10 +46,10 @@ namespace Keyfile_editor.Tests
             marshal.Invoke(a);
         }
 
-        /// <summary>Starts an action on the UI thread that opens a modal dialog.</summary>
+        /// <summary>Starts an action on the UI thread that opens a modal dialog; Wait waits for its end.</summary>
         public void Begin(Action a)
         {
-            marshal.BeginInvoke(a);
+            modal = marshal.BeginInvoke(a);
         }
 
         /// <summary>Opens the main window with a key file on its command line and waits for the load.</summary>
@@ -65,9 +66,14 @@ namespace Keyfile_editor.Tests
             return form;
         }
 
-        /// <summary>Waits until the form's workers are done and the UI thread has shown their results.</summary>
+        /// <summary>
+        /// Waits until the action begun last (which takes a closed dialog's result) and the form's
+        /// workers are done, and the UI thread has shown their results.
+        /// </summary>
         public void Wait(Form1 form)
         {
+            if (modal != null) marshal.EndInvoke(modal);
+            modal = null;
             // Lets the form's Shown event, which starts the work, run first.
             Run(() => { });
             foreach (ThreadPoolManager.Worker worker in form.tpm.Workers.ToList())
