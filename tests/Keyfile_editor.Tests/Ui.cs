@@ -72,7 +72,7 @@ namespace Keyfile_editor.Tests
         /// </summary>
         public void Wait(Form1 form)
         {
-            if (modal != null) marshal.EndInvoke(modal);
+            if (modal != null && !modal.AsyncWaitHandle.WaitOne(10000)) throw new TimeoutException("The dialog did not close.");
             modal = null;
             // Lets the form's Shown event, which starts the work, run first.
             Run(() => { });
