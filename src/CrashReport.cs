@@ -73,10 +73,14 @@ namespace Keyfile_editor
                 {
                     gl.LogLine("Exiting");
                     Application.Exit();
+                    // Under Mono, Application.Exit in this dialog's modal loop ends neither
+                    // Application.Run nor the process.
+                    if (Type.GetType("Mono.Runtime") != null) Environment.Exit(0);
                 }
 
             }
-            // Runs whether or not Handle_Exit is set, so the caller always gets Abort from Exit.
+            // Runs whether or not Handle_Exit is set (under Mono the process has ended by then if
+            // it is), so the caller always gets Abort from Exit.
             this.DialogResult = System.Windows.Forms.DialogResult.Abort;
             this.Close();
         }
@@ -297,7 +301,9 @@ namespace Keyfile_editor
             // Wait until the helper thread is running, so its 200 ms timer has started before the
             // target is suspended.
             ready.WaitOne();
-            targetThread.Suspend();
+            // A worker's pool thread that has ended cannot be suspended: it gets no trace.
+            try { targetThread.Suspend(); }
+            catch (ThreadStateException) { return null; }
             try { stackTrace = new StackTrace(targetThread, true); }
             catch { }
             finally

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -125,6 +128,12 @@ namespace Keyfile_editor.Tests
         public void AWorkersExceptionOpensTheCrashReport()
         {
             Form1 form = ui.Open(null);
+            // The report lists every worker, also one whose pool thread has ended. Twelve workers
+            // held together make the pool start threads that it ends again once they idle.
+            Barrier together = new Barrier(12);
+            List<Thread> threads = Enumerable.Range(0, 12).Select(i => form.tpm.BeginWork("Worker" + i, state => { together.SignalAndWait(); return null; }, null).ThreadInstance).ToList();
+            for (int i = 0; i < 1200 && threads.All(t => t.IsAlive); i++) Thread.Sleep(100);
+            Assert.Contains(threads, t => !t.IsAlive);
             ThreadPoolManager.Worker worker = ui.Run(() => form.tpm.BeginWork("FailingThread", state => { throw new InvalidOperationException("Broken on purpose"); }, null));
             CrashReport report = ui.Dialog<CrashReport>();
             string details = ui.Run(() => report.Controls.Find("textBox1", true)[0].Text);
@@ -134,6 +143,26 @@ namespace Keyfile_editor.Tests
             ui.Run(() => ((Button)report.Controls.Find("Ignorebutton", true)[0]).PerformClick());
             Assert.Null(worker.ReturnObject);
             ui.Close(form);
+        }
+
+        [Fact]
+        public void ExitInTheCrashReportEndsTheProgram()
+        {
+            // Started without the function reference, the program opens the crash report at once.
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            foreach (string file in new[] { "Keyfile_editor.exe", "SharpDX.DirectInput.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(folder, file));
+            Process program = Process.Start(new ProcessStartInfo("mono", "Keyfile_editor.exe") { WorkingDirectory = folder, UseShellExecute = false });
+            Process click = Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name ^Exit$ mousemove --window %1 5 5 click 1") { UseShellExecute = false });
+            try
+            {
+                Assert.True(program.WaitForExit(30000));
+            }
+            finally
+            {
+                if (!click.HasExited) click.Kill();
+                if (!program.HasExited) program.Kill();
+            }
         }
     }
 }
