@@ -10,7 +10,7 @@ namespace Keyfile_editor
     {
         public JoystickWrapper.DXDevice.AbsDeviceBinding SelectedBinding;
         public JoystickWrapper.DXDevice.Key SelectedCombo;
-        public KeyfileBinding.ButtonActivateOrDeactivate PressOrRelease;
+        public KeyfileBinding.ButtonActivateOrDeactivate PressOrRelease = KeyfileBinding.ButtonActivateOrDeactivate.Default;
         public KeyfileBinding defaultkb;
         public JoystickWrapper jw;
         public string DXHex1 = "0";

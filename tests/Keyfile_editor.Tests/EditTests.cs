@@ -87,6 +87,16 @@ namespace Keyfile_editor.Tests
             Assert.Equal("SimEject -1 0 0X1 2 0X2C 2 1 \"Eject\"", Line(form, 4));
             Assert.Equal("Ctrl+Z -> Ctrl+Escape", MainWindowTests.Row(form, "SimEject").BindingName);
 
+            // A button picked with "Default behaviour" left checked, as the dialog opens.
+            dialog = PressInBindingDialog(form, "SimPickle", () =>
+            {
+                lock (Joystick.HeldState) Joystick.HeldState.Buttons[6] = true;
+            }, "Joy1 Button 7");
+            lock (Joystick.HeldState) Joystick.HeldState.Buttons[6] = false;
+            ui.Run(() => dialog.AcceptButton.PerformClick());
+            ui.Wait(form);
+            Assert.Equal("SimPickle 6 -1 -2 0 0x0 0", Line(form, 8));
+
             // The pinky shift (button 4) held sends the press of button 6 to the shifted layer.
             dialog = PressInBindingDialog(form, "SimPickle", () =>
             {
