@@ -981,13 +981,13 @@ namespace Keyfile_editor
             if (!mainform.fd.Finished) mainform.fd.WaitHandle.WaitOne(); // Wait until complete.
 
             // All nodes are first reset to image 2. Image 3 is then set for the ones that are
-            // bound, and the queued BeginInvoke calls keep this order.
+            // bound, and the queued BeginInvoke calls keep this order. They go through the main
+            // window, on the tree's thread: under Mono a closed dialog's tree has no handle.
             foreach (FunctionReference fref in Reference)
             {
                 if (fref.TreeNode.TreeView.InvokeRequired)
                 {
-                    TreeView tv = fref.TreeNode.TreeView;
-                    tv.BeginInvoke((MethodInvoker)(() =>
+                    mainform.BeginInvoke((MethodInvoker)(() =>
                         {
                         fref.TreeNode.ImageIndex = 2;
                     fref.TreeNode.SelectedImageIndex = 2;
@@ -1016,9 +1016,7 @@ namespace Keyfile_editor
                         {
                             if (fref.TreeNode.TreeView.InvokeRequired)
                             {
-                                TreeView tv = fref.TreeNode.TreeView;
-
-                                tv.BeginInvoke((MethodInvoker)(() =>
+                                mainform.BeginInvoke((MethodInvoker)(() =>
                                     {
                                     fref.TreeNode.ImageIndex = 3;
                                     fref.TreeNode.SelectedImageIndex = 3;

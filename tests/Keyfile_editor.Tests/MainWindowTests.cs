@@ -79,6 +79,23 @@ namespace Keyfile_editor.Tests
         }
 
         [Fact]
+        public void AKeyFileLoadsWholeAfterTheReferenceWasShown()
+        {
+            Form1 form = ui.Open(null);
+            ui.Begin(() => form.functionReferenceToolStripMenuItem.PerformClick());
+            FunctionDialog dialog = ui.Dialog<FunctionDialog>();
+            ui.Run(() => dialog.CancelButton.PerformClick());
+            ui.Wait(form);
+            ui.Run(() => form.OpenKeyFile(Ui.Example));
+            ui.Wait(form);
+            Assert.Equal("Ctrl+Z -> Ctrl+A", Row(form, "SimTrimNoseUp").BindingName);
+            Assert.Equal(Ui.Example, form.fw.LoadedFileName);
+            Assert.Equal(3, ui.Run(() => form.fd.FunctionReferenceList.Find(f => f.Name == "SimPickle").TreeNode.ImageIndex));
+            Assert.Equal(2, ui.Run(() => form.fd.FunctionReferenceList.Find(f => f.Name == "SimHotasShift").TreeNode.ImageIndex));
+            ui.Close(form);
+        }
+
+        [Fact]
         public void RowsMatchTheDevicesControls()
         {
             Form1 form = ui.Open(Ui.Example);

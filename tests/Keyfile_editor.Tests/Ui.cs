@@ -77,9 +77,7 @@ namespace Keyfile_editor.Tests
             // Lets the form's Shown event, which starts the work, run first.
             Run(() => { });
             foreach (ThreadPoolManager.Worker worker in form.tpm.Workers.ToList())
-            {
-                object result = worker.ReturnObject;
-            }
+                if (!SpinWait.SpinUntil(() => worker.IsFinished, 10000)) throw new TimeoutException("A worker did not finish.");
             Run(() => { });
         }
 
