@@ -523,14 +523,24 @@ namespace Keyfile_editor
         private void VideoBTN_Click(object sender, EventArgs e)
         {
             // watch video
-            Process.Start(videofile);
+            OpenLink(videofile);
         }
 
         private void URLBTN_Click(object sender, EventArgs e)
         {
             // goto URL
 
-            Process.Start(url);
+            OpenLink(url);
+        }
+
+        /// <summary>
+        /// Opens a link in the browser. Under Mono, Process.Start no longer hands a link on to
+        /// xdg-open, the desktop's own opener, so it is called itself.
+        /// </summary>
+        private static void OpenLink(string link)
+        {
+            if (Type.GetType("Mono.Runtime") != null) Process.Start("xdg-open", "\"" + link + "\"");
+            else Process.Start(link);
         }
 
         /// <summary>
@@ -774,7 +784,7 @@ namespace Keyfile_editor
         private void WikiBTN_Click(object sender, EventArgs e)
         {
             // The wiki page title is taken straight from the name box and is not escaped.
-            Process.Start("http://bmswiki.com/index.php?title=" + FunctionNameTB.Text);
+            OpenLink("http://bmswiki.com/index.php?title=" + FunctionNameTB.Text);
         }
     }
 }

@@ -1,4 +1,8 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -43,6 +47,30 @@ namespace Keyfile_editor.Tests
                 ((Button)dialog.Controls.Find("AddCustomBTN", true)[0]).PerformClick();
             });
             Assert.Equal("SimMyOwnFunction", ui.Run(() => dialog.SelectedFunction.Name));
+            ui.Run(() => dialog.CancelButton.PerformClick());
+            ui.Close(form);
+        }
+
+        [Fact]
+        public void WebpageHandsTheLinkToTheBrowser()
+        {
+            // Without a desktop, xdg-open hands the link to the program named in BROWSER.
+            string arrived = Path.GetTempFileName();
+            string browser = Path.GetTempFileName();
+            File.WriteAllText(browser, "#!/bin/sh\necho \"$1\" > " + arrived + "\n");
+            Process.Start("chmod", "+x " + browser).WaitForExit();
+            Environment.SetEnvironmentVariable("BROWSER", browser);
+            Form1 form = ui.Open(Ui.Example);
+            ui.Begin(() => form.functionReferenceToolStripMenuItem.PerformClick());
+            FunctionDialog dialog = ui.Dialog<FunctionDialog>();
+            FunctionReference pickle = form.fd.FunctionReferenceList.Find(f => f.Name == "SimPickle");
+            ui.Run(() =>
+            {
+                dialog.treeView1.SelectedNode = pickle.TreeNode;
+                ((Button)dialog.Controls.Find("URLBTN", true)[0]).PerformClick();
+            });
+            for (int i = 0; i < 100 && new FileInfo(arrived).Length == 0; i++) Thread.Sleep(100);
+            Assert.Equal(pickle.Webpage, File.ReadAllText(arrived).Trim());
             ui.Run(() => dialog.CancelButton.PerformClick());
             ui.Close(form);
         }
