@@ -381,16 +381,16 @@ namespace Keyfile_editor
                             
                             if (BufferComment == "")
                             {
-                                // Two characters are dropped as the comment marker. An empty
-                                // comment becomes a single space, so it still counts as a buffered
-                                // heading.
-                                BufferComment = fixedline.Substring(2).Trim();
+                                // Two characters are dropped as the comment marker (a lone "#"
+                                // leaves nothing). An empty comment becomes a single space, so it
+                                // still counts as a buffered heading.
+                                BufferComment = fixedline.Substring(Math.Min(2, fixedline.Length)).Trim();
                                 if (BufferComment == "")
                                     BufferComment = " ";
                             }
                             else
                             {
-                                BufferComment = BufferComment + " " + fixedline.Substring(2).Trim();
+                                BufferComment = BufferComment + " " + fixedline.Substring(Math.Min(2, fixedline.Length)).Trim();
                             }
 
 
@@ -1345,10 +1345,8 @@ namespace Keyfile_editor
 
         public void ASyncReadCallback(IAsyncResult ar)
         {
-            // Each callback clears the buffer before appending. When a file needs more than one
-            // read, only the last chunk's text is kept.
-            TextBuffer = "";
-            
+            // Each callback appends its chunk to the buffer that LoadFile cleared, so a file that
+            // needs more than one read is kept whole.
             logger.LogLine("AsyncReadCallback");
             MyAsyncInfo info = ar.AsyncState as MyAsyncInfo;
             int read = 0;

@@ -60,12 +60,13 @@ namespace Keyfile_editor.Tests
                 "OTWViewUp 0 -1 -3 0 0x0 0",
                 "SimNotInReference 2 -1 -2 0 0x0 0",
                 "SimTrimRollLeft 1 2 3",
-                "SimTrimRollRight -1 0 0X1F 9 0 0 1 \"x\""));
+                "SimTrimRollRight -1 0 0X1F 9 0 0 1 \"x\"",
+                "#"));
             Form1 form = ui.Open(null);
             ui.Run(() => form.OpenKeyFile(file));
             ui.Wait(form);
 
-            Assert.Equal(12, Counter(form, "Key file row"));
+            Assert.Equal(13, Counter(form, "Key file row"));
             Assert.Equal(2, Counter(form, "Functions assigned to keyboard"));
             Assert.Equal(4, Counter(form, "Functions assigned to DX device"));
             Assert.Equal(1, Counter(form, "Syntax error count"));
@@ -75,7 +76,27 @@ namespace Keyfile_editor.Tests
             Assert.Equal(1, Counter(form, "Missing combo count"));
             Assert.Equal(new[] { "From keyfile \n" + file, "Trim and autopilot", "HOTAS" }, ui.Run(() => form.FunctionList.Groups.Cast<ListViewGroup>().Select(g => g.Header).ToArray()));
             Assert.Equal(2, form.fw.KeyfileRowList.OfType<KeyfileRow.SyntaxErrorRow>().Count());
+
+            // A stream that hands the file over in several reads loads whole too.
+            form.tpm.BeginWork("LoadKeyfileThread", state =>
+            {
+                form.fw.LoadKeyFile(new ChunkedStream(File.ReadAllBytes(file)), file, form.FunctionList, form.LoadInfoBox);
+                return null;
+            }, null);
+            ui.Wait(form);
+            Assert.Equal(13, form.fw.KeyfileRowList.Count);
             ui.Close(form);
+        }
+
+        /// <summary>A stream that gives at most 64 bytes a read.</summary>
+        private class ChunkedStream : MemoryStream
+        {
+            public ChunkedStream(byte[] content) : base(content) { }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                return base.Read(buffer, offset, Math.Min(count, 64));
+            }
         }
 
         [Fact]
