@@ -59,7 +59,7 @@ namespace Keyfile_editor
             
             logger.LogLine("FunctionDialog.BeginInit on thread:" + Thread.CurrentThread.Name);
             
-            this.WaitHandle = new AutoResetEvent(false);
+            this.WaitHandle = new ManualResetEvent(false);
 
             // initialize list...
             FunctionReferenceList = new List<FunctionReference>();

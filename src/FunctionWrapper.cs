@@ -290,8 +290,9 @@ namespace Keyfile_editor
         /// <param name="FunctionList">The <see cref="ListView"/> in which to import the file.</param>
         public void LoadKeyFile(Stream fs, string filename, System.Windows.Forms.ListView FunctionList, System.Windows.Forms.Control InfoCtrl)
         {
-            // This is taken before loading starts. The reference list may still be filling up;
-            // MarkAllReferences waits for it further down.
+            // This is taken before loading starts, once the reference list has been filled, as
+            // every row is looked up in it.
+            if (!mainform.fd.Finished) mainform.fd.WaitHandle.WaitOne();
             var functionlist = mainform.fd.FunctionReferenceList;
 
             this.LoadInfoBox = (RichTextBox)InfoCtrl;
@@ -1127,9 +1128,10 @@ namespace Keyfile_editor
                                         logger.LogLine("Combo not marked: " + kb.SIMFunction + " - " + kb.DeviceBinding.GetBindingName());
 
                                         // Leaves straight away, so the remaining device bindings
-                                        // are not checked. This EndUpdate call is not marshalled
-                                        // to the list view's thread.
-                                        lvi.ListView.EndUpdate();
+                                        // are not checked. EndUpdate runs on the list view's thread.
+                                        if (lvi.ListView.InvokeRequired)
+                                            lvi.ListView.Invoke((MethodInvoker)(lvi.ListView.EndUpdate));
+                                        else lvi.ListView.EndUpdate();
                                         return false;
                                     }
 
