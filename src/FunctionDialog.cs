@@ -51,8 +51,8 @@ namespace Keyfile_editor
 
         /// <summary>
         /// Creates the wait handle and the empty reference list, then hands the XML load to
-        /// parent.tpm. The tree stays disabled and in BeginUpdate until FinsihInitTreeViewInvoke
-        /// runs. mainfrm must not be null here, because it is dereferenced.
+        /// parent.tpm, or to a thread pool manager of its own when there is no main form. The tree
+        /// stays disabled and in BeginUpdate until FinsihInitTreeViewInvoke runs.
         /// </summary>
         public void BeginInit(Form1 mainfrm)
         {
@@ -93,7 +93,7 @@ namespace Keyfile_editor
             this.treeView1.BeginUpdate();
 
             parent = mainfrm;
-            parent.tpm.BeginWork("InitTreeViewThread", new ThreadPoolManager.WorkDelegate(InitTreeView), null);
+            (parent != null ? parent.tpm : new ThreadPoolManager(logger)).BeginWork("InitTreeViewThread", new ThreadPoolManager.WorkDelegate(InitTreeView), null);
 
             logger.LogLine("Finished FD begininit on thread:" + Thread.CurrentThread.Name);
         }
@@ -113,7 +113,8 @@ namespace Keyfile_editor
             logger.LogLine("Populating TreeView...");
             XmlDocument oDocument = new XmlDocument();
             oDocument.Load("CallbackReference.xml");
-            this.treeView1.Nodes.Clear();
+            if (this.treeView1.InvokeRequired) this.treeView1.Invoke((MethodInvoker)this.treeView1.Nodes.Clear);
+            else this.treeView1.Nodes.Clear();
             // The root node must already be in the tree before AddNode runs, because AddNode fills
             // Nodes[0] and reads back each child by index.
             AsyncAddTreeNode(new TreeNode(oDocument.DocumentElement.Name), this.treeView1.Nodes);

@@ -52,6 +52,21 @@ namespace Keyfile_editor.Tests
         }
 
         [Fact]
+        public void TheReferenceShownOnItsOwnLoadsItself()
+        {
+            Form1 form = ui.Open(null);
+            FunctionDialog dialog = ui.Run(() => new FunctionDialog(Program.AppLogger));
+            ui.Begin(() => dialog.ShowDialog(form));
+            ui.Dialog<FunctionDialog>();
+            Assert.True(SpinWait.SpinUntil(() => dialog.Finished, 10000));
+            Assert.Equal(26, dialog.FunctionReferenceList.Count);
+            Assert.Equal("SIMFunctions", ui.Run(() => dialog.treeView1.Nodes[0].Text));
+            ui.Run(() => dialog.CancelButton.PerformClick());
+            ui.Wait(form);
+            ui.Close(form);
+        }
+
+        [Fact]
         public void WebpageHandsTheLinkToTheBrowser()
         {
             // Without a desktop, xdg-open hands the link to the program named in BROWSER.
