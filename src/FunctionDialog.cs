@@ -514,6 +514,7 @@ namespace Keyfile_editor
                 dialog.Height = dialog.pictureBox1.Image.Height + 30;
                 dialog.Width = dialog.pictureBox1.Image.Width;
                 dialog.ShowDialog();
+                dialog.Dispose();
             }
             catch
             {
@@ -608,7 +609,7 @@ namespace Keyfile_editor
             if (updatingtb) return;
             TextBox theCB = (TextBox)sender;
             string typed = theCB.Text;
-            string found = "";
+            List<string> found = new List<string>();
 
 
             if (typed == "")
@@ -634,10 +635,9 @@ namespace Keyfile_editor
                 if (fref.Name.Substring(0, typed.Length - dif).ToLower() == typed.ToLower())
                 {
                     SearchLB.Items.Add(fref.Name);
-                    // found is one concatenated string of every name listed so far. The later
-                    // passes skip any name that is a substring of it, so each name shows up at
-                    // most once.
-                    found += fref.Name;
+                    // found holds every name listed so far. The later passes skip the names in
+                    // it, so each name shows up at most once.
+                    found.Add(fref.Name);
                 }
             }
             // Second: functions that contains typed string but not in start of string
@@ -646,7 +646,7 @@ namespace Keyfile_editor
                 if (!found.Contains(fref.Name) && fref.Name.ToUpper().Contains(typed.ToUpper()))
                 {
                     SearchLB.Items.Add(fref.Name);
-                    found += fref.Name;
+                    found.Add(fref.Name);
                 }
             }
             // third: long description contains typed string
@@ -655,7 +655,7 @@ namespace Keyfile_editor
                 if (!found.Contains(fref.Name) && fref.Long_Description.ToUpper().Contains(typed.ToUpper()))
                 {
                     SearchLB.Items.Add(fref.Name);
-                    found += fref.Name;
+                    found.Add(fref.Name);
                 }
             }
             // final
