@@ -162,8 +162,7 @@ namespace Keyfile_editor
                 }
             }
 
-            // mainform must be a Form1 and must not be null. The details text below reads
-            // cr.MainForm.tpm.
+            // mainform must be a Form1. Without one the details list no workers.
             cr.MainForm = (Form1)mainform;
             cr.suspobj = SuspectedObjects;
 
@@ -179,7 +178,7 @@ namespace Keyfile_editor
                 null,
                 Comment,
                 serializedObjects, // suspected objects
-                GetManagedThreads(cr.MainForm.tpm),
+                cr.MainForm != null ? GetManagedThreads(cr.MainForm.tpm) : "",
                 log);
 
             cr.textBox1.Text = cr.TechnicalDetails;

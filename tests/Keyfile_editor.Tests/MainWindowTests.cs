@@ -184,6 +184,16 @@ namespace Keyfile_editor.Tests
         }
 
         [Fact]
+        public void ACrashWithNoMainWindowIsReported()
+        {
+            ui.Begin(() => CrashReport.ReportCrash(new InvalidOperationException("Broken before the window"), "Start", null, null));
+            CrashReport report = ui.Dialog<CrashReport>();
+            Assert.Contains("Broken before the window", ui.Run(() => report.Controls.Find("textBox1", true)[0].Text));
+            ui.Run(() => ((Button)report.Controls.Find("Ignorebutton", true)[0]).PerformClick());
+            ui.Run(() => { });
+        }
+
+        [Fact]
         public void ExitInTheCrashReportEndsTheProgram()
         {
             // Started without the function reference, the program opens the crash report at once.
