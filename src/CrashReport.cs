@@ -300,6 +300,7 @@ namespace Keyfile_editor
             // Wait until the helper thread is running, so its 200 ms timer has started before the
             // target is suspended.
             ready.WaitOne();
+            ready.Close();
             // A worker's pool thread that has ended cannot be suspended: it gets no trace.
             try { targetThread.Suspend(); }
             catch (ThreadStateException) { return null; }
@@ -308,12 +309,12 @@ namespace Keyfile_editor
             finally
             {
                 // A Resume that throws here usually means the helper already resumed the thread.
-                // The trace taken in that case is dropped.
+                // The trace taken in that case is dropped, and the retry's is returned.
                 try { targetThread.Resume(); }
                 catch
                 {
                     stackTrace = null;
-                    GetStackTrace(targetThread, retries + 1);
+                    stackTrace = GetStackTrace(targetThread, retries + 1);
                 }
             }
             return stackTrace;
