@@ -36,11 +36,11 @@ namespace Keyfile_editor
 
         public class Worker
         {
-            private AutoResetEvent _FinishedARE = new AutoResetEvent(false);
+            private ManualResetEvent _FinishedARE = new ManualResetEvent(false);
             private bool _finished;
             private object _ReturnObject;
             private bool _started;
-            private AutoResetEvent _StartedARE = new AutoResetEvent(false);
+            private ManualResetEvent _StartedARE = new ManualResetEvent(false);
             private Thread _ThreadInstance;
             private string _ThreadName;
 
@@ -67,9 +67,10 @@ namespace Keyfile_editor
                 Form1.Logger logger = (Form1.Logger) objArray[3];
                 logger.LogLine(this._ThreadName + " worker starting.");
                 this._ThreadInstance = Thread.CurrentThread;
-                // The pool thread is renamed only when not running on Mono. Setting Name on a .NET
-                // thread that already has one throws.
-                if (Type.GetType("Mono.Runtime") == null)
+                // The pool thread is named only when not running on Mono, and only once: setting
+                // Name on a .NET thread that already has one throws, so a pool thread reused by a
+                // later worker keeps the first worker's name.
+                if (Type.GetType("Mono.Runtime") == null && this._ThreadInstance.Name == null)
                 {
                     this._ThreadInstance.Name = this._ThreadName;
                 }
@@ -97,9 +98,8 @@ namespace Keyfile_editor
                 {
                     if (!this._finished)
                     {
-                        // Each AutoResetEvent is set only once and clears on the first successful
-                        // wait. A second reader that sees the flag unset would block forever, so
-                        // the flag check is what lets later readers return.
+                        // The event is set once and stays set, so every reader waiting here
+                        // returns when the work has finished.
                         this._FinishedARE.WaitOne();
                     }
                     return this._ReturnObject;

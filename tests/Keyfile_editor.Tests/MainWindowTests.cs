@@ -194,6 +194,20 @@ namespace Keyfile_editor.Tests
         }
 
         [Fact]
+        public void EveryReaderOfAWorkersResultGetsIt()
+        {
+            ManualResetEvent go = new ManualResetEvent(false);
+            ThreadPoolManager.Worker worker = new ThreadPoolManager(Program.AppLogger).BeginWork("Slow", state => { go.WaitOne(); return "done"; }, null);
+            object[] results = new object[2];
+            Thread[] readers = Enumerable.Range(0, 2).Select(i => new Thread(() => results[i] = worker.ReturnObject) { IsBackground = true }).ToArray();
+            foreach (Thread reader in readers) reader.Start();
+            Thread.Sleep(200);
+            go.Set();
+            Assert.All(readers, reader => Assert.True(reader.Join(10000)));
+            Assert.Equal(new object[] { "done", "done" }, results);
+        }
+
+        [Fact]
         public void ExitInTheCrashReportEndsTheProgram()
         {
             // Started without the function reference, the program opens the crash report at once.
