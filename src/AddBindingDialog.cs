@@ -146,7 +146,13 @@ namespace Keyfile_editor
         {
             // Items whose text starts with "Joy" are joystick buttons or hats: they get the
             // press/release options and lose the combination key. Every other item is treated as a
-            // key, which is the reverse. SelectedIndex is assumed to be at least 0 here.
+            // key, which is the reverse. A cleared selection selects no binding.
+            if (this.bindingcombo.SelectedIndex < 0)
+            {
+                this.okbutton.Enabled = false;
+                this.SelectedBinding = null;
+                return;
+            }
             if ((this.bindingcombo.Items[this.bindingcombo.SelectedIndex].ToString().Length > 2) && (this.bindingcombo.Items[this.bindingcombo.SelectedIndex].ToString().Substring(0, 3) == "Joy"))
             {
                 this.groupBox4.Enabled = false;
@@ -179,8 +185,8 @@ namespace Keyfile_editor
         private void bindingcombinationcombo_SelectedIndexChanged(object sender, EventArgs e)
         {
             // The cast assumes every combination entry resolves to a Key. Any other binding type
-            // throws InvalidCastException.
-            this.SelectedCombo = (JoystickWrapper.DXDevice.Key) this.jw.FindBinding(this.bindingcombinationcombo.Items[this.bindingcombinationcombo.SelectedIndex].ToString());
+            // throws InvalidCastException. A cleared selection selects no combination key.
+            this.SelectedCombo = this.bindingcombinationcombo.SelectedIndex < 0 ? null : (JoystickWrapper.DXDevice.Key) this.jw.FindBinding(this.bindingcombinationcombo.Items[this.bindingcombinationcombo.SelectedIndex].ToString());
         }
 
         public void PressRadio_CheckedChanged(object sender, EventArgs e)

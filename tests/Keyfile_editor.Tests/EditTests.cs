@@ -68,6 +68,17 @@ namespace Keyfile_editor.Tests
             return dialog;
         }
 
+        /// <summary>Holds these keys down, and no others, for a few polls.</summary>
+        private static void Hold(params Key[] keys)
+        {
+            lock (Keyboard.HeldKeys)
+            {
+                Keyboard.HeldKeys.Clear();
+                Keyboard.HeldKeys.AddRange(keys);
+            }
+            Thread.Sleep(200);
+        }
+
         [Fact]
         public void ChangeBindingTakesThePressedControl()
         {
@@ -78,6 +89,15 @@ namespace Keyfile_editor.Tests
                 lock (Keyboard.HeldKeys) Keyboard.HeldKeys.AddRange(new[] { Key.LeftControl, Key.Escape });
             }, "Ctrl+Escape");
             lock (Keyboard.HeldKeys) Keyboard.HeldKeys.Clear();
+            // A key pressed in the combination list picks it; one that is no combination key
+            // clears it.
+            ComboBox combos = (ComboBox)dialog.Controls.Find("bindingcombinationcombo", true)[0];
+            ui.Run(() => combos.Focus());
+            Hold(Key.LeftControl, Key.Z);
+            Assert.True(SpinWait.SpinUntil(() => ui.Run(() => dialog.SelectedCombo) != null, 5000));
+            Hold(Key.A);
+            Assert.True(SpinWait.SpinUntil(() => ui.Run(() => dialog.SelectedCombo) == null, 5000));
+            Hold();
             ui.Run(() =>
             {
                 dialog.SelectedCombo = (JoystickWrapper.DXDevice.Key)form.jw.FindBinding("Ctrl+Z");
