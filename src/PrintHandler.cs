@@ -178,7 +178,9 @@ namespace Keyfile_editor
 
 
                         Size proposedSize = new Size(oneThird, Int32.MaxValue);
-                        var FullSize = TextRenderer.MeasureText(mainform.CreateGraphics(), fncdescription, RowFont, proposedSize, TextFormatFlags.WordBreak);
+                        Graphics windowGraphics = mainform.CreateGraphics();
+                        var FullSize = TextRenderer.MeasureText(windowGraphics, fncdescription, RowFont, proposedSize, TextFormatFlags.WordBreak);
+                        windowGraphics.Dispose();
                         TextRenderer.MeasureText(fncdescription, RowFont, proposedSize);
                         int rowHeight = yPos;
                         if (alternate) {
