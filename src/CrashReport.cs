@@ -313,7 +313,6 @@ namespace Keyfile_editor
                 try { targetThread.Resume(); }
                 catch
                 {
-                    stackTrace = null;
                     stackTrace = GetStackTrace(targetThread, retries + 1);
                 }
             }
