@@ -259,7 +259,7 @@ namespace Keyfile_editor
                         // even if the user cancels.
                         CurrentKeyfileBinding = this.defaultkb;
                     }
-                    CurrentKeyfileBinding.PushOrReleae = this.PressOrRelease;
+                    CurrentKeyfileBinding.PushOrRelease = this.PressOrRelease;
                     CurrentKeyfileBinding.DXHexadecimalValue1 = this.DXHex1;
                     CurrentKeyfileBinding.DeviceBinding = this.SelectedBinding;
                     // OriginalKB is passed as the one binding to skip, so the binding being edited

@@ -507,7 +507,7 @@ namespace Keyfile_editor
                                         "",
                                         kfb.VisibilityOfBinding.ToString(),
                                         kfb.DirectXButton.ToString(),
-                                        kfb.PushOrReleae.ToString(),
+                                        kfb.PushOrRelease.ToString(),
                                         kfb.IsButtonOrPOV.ToString(),
                                         kfb.POVDirection.ToString(),
                                         kfb.DXHexadecimalValue2.ToString()}, curGroup, kfb,0);
@@ -664,7 +664,7 @@ namespace Keyfile_editor
                             if (curItem.TypeOfBinding == KeyfileBinding.BindingType.JoystickButton &&
                                     curItem.DeviceBinding != null &&
                                     curItem.DirectXButton == target.DirectXButton &&
-                                    curItem.PushOrReleae == target.PushOrReleae &&
+                                    curItem.PushOrRelease == target.PushOrRelease &&
                                     curItem.DXHexadecimalValue1.ToUpper() == target.DXHexadecimalValue1.ToUpper() &&
                                     curItem.DeviceBinding.Device.IsShiftDevice == target.DeviceBinding.Device.IsShiftDevice
                                 )
@@ -676,7 +676,7 @@ namespace Keyfile_editor
                             if (curItem.TypeOfBinding == KeyfileBinding.BindingType.JoystickPOV &&
                                 curItem.DeviceBinding != null &&
                                 curItem.DirectXButton == target.DirectXButton &&
-                                curItem.PushOrReleae == target.PushOrReleae &&
+                                curItem.PushOrRelease == target.PushOrRelease &&
                                 curItem.POVDirection == target.POVDirection &&
                                 curItem.DeviceBinding.Device.IsShiftDevice == target.DeviceBinding.Device.IsShiftDevice
                             )
@@ -892,7 +892,7 @@ namespace Keyfile_editor
                                         "",
                                         kb.VisibilityOfBinding.ToString(),
                                         kb.DirectXButton.ToString(),
-                                        kb.PushOrReleae.ToString(),
+                                        kb.PushOrRelease.ToString(),
                                         kb.IsButtonOrPOV.ToString(),
                                         kb.POVDirection.ToString(),
                                         kb.DXHexadecimalValue2.ToString()}, curGroup,kb,0);
@@ -1141,7 +1141,7 @@ namespace Keyfile_editor
                                     string Comment = "";
                                     if (kb.TypeOfBinding == KeyfileBinding.BindingType.JoystickButton || kb.TypeOfBinding == KeyfileBinding.BindingType.JoystickPOV)
                                     {
-                                        switch (kb.PushOrReleae)
+                                        switch (kb.PushOrRelease)
                                         {
                                             case KeyfileBinding.ButtonActivateOrDeactivate.Default:
                                                 break;

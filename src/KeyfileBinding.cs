@@ -49,7 +49,7 @@ namespace Keyfile_editor
         public KeyboardModifier ComboModifier;
         public int VisibilityOfBinding;
         public int DirectXButton;
-        public ButtonActivateOrDeactivate PushOrReleae;
+        public ButtonActivateOrDeactivate PushOrRelease;
         public int IsButtonOrPOV;
         public POVDirectionType POVDirection;
         public string DXHexadecimalValue1;
@@ -97,8 +97,8 @@ namespace Keyfile_editor
                 return;
             }
             DirectXButton = Number(f[1]);
-            PushOrReleae = (ButtonActivateOrDeactivate)Number(f[2]);
-            if (!Enum.IsDefined(typeof(ButtonActivateOrDeactivate), PushOrReleae))
+            PushOrRelease = (ButtonActivateOrDeactivate)Number(f[2]);
+            if (!Enum.IsDefined(typeof(ButtonActivateOrDeactivate), PushOrRelease))
                 throw new IllegalValueException("Invoke value " + f[2] + " is not -1, -2 or -4.");
             IsButtonOrPOV = Number(f[3]);
             DXHexadecimalValue1 = f[4];

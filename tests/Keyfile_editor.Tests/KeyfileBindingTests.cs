@@ -20,7 +20,7 @@ namespace Keyfile_editor.Tests
             KeyfileBinding button = new KeyfileBinding("SimDropChaff 257 -2 -2 0X42 0x0 0");
             Assert.Equal(KeyfileBinding.BindingType.JoystickButton, button.TypeOfBinding);
             Assert.Equal(257, button.DirectXButton);
-            Assert.Equal(KeyfileBinding.ButtonActivateOrDeactivate.Activate, button.PushOrReleae);
+            Assert.Equal(KeyfileBinding.ButtonActivateOrDeactivate.Activate, button.PushOrRelease);
             Assert.Equal("0X42", button.DXHexadecimalValue1);
             Assert.Equal("SimDropChaff 257 -2 -2 0X42 0x0 0", button.RawText);
 
