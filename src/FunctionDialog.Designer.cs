@@ -28,7 +28,7 @@ namespace Keyfile_editor
             this.components = new System.ComponentModel.Container();
             this.treeView1 = new System.Windows.Forms.TreeView();
             this.LongDescTB = new System.Windows.Forms.TextBox();
-            this.CkcpitIDTB = new System.Windows.Forms.TextBox();
+            this.CockpitIDTB = new System.Windows.Forms.TextBox();
             this.StatusTB = new System.Windows.Forms.TextBox();
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.groupBox4 = new System.Windows.Forms.GroupBox();
@@ -93,15 +93,15 @@ namespace Keyfile_editor
             this.LongDescTB.Size = new System.Drawing.Size(443, 47);
             this.LongDescTB.TabIndex = 1;
             // 
-            // CkcpitIDTB
+            // CockpitIDTB
             // 
-            this.CkcpitIDTB.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+            this.CockpitIDTB.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-            this.CkcpitIDTB.Location = new System.Drawing.Point(71, 19);
-            this.CkcpitIDTB.Name = "CkcpitIDTB";
-            this.CkcpitIDTB.ReadOnly = true;
-            this.CkcpitIDTB.Size = new System.Drawing.Size(378, 20);
-            this.CkcpitIDTB.TabIndex = 2;
+            this.CockpitIDTB.Location = new System.Drawing.Point(71, 19);
+            this.CockpitIDTB.Name = "CockpitIDTB";
+            this.CockpitIDTB.ReadOnly = true;
+            this.CockpitIDTB.Size = new System.Drawing.Size(378, 20);
+            this.CockpitIDTB.TabIndex = 2;
             // 
             // StatusTB
             // 
@@ -241,7 +241,7 @@ namespace Keyfile_editor
             | System.Windows.Forms.AnchorStyles.Right)));
             this.groupBox3.Controls.Add(this.label2);
             this.groupBox3.Controls.Add(this.label1);
-            this.groupBox3.Controls.Add(this.CkcpitIDTB);
+            this.groupBox3.Controls.Add(this.CockpitIDTB);
             this.groupBox3.Controls.Add(this.StatusTB);
             this.groupBox3.Location = new System.Drawing.Point(4, 297);
             this.groupBox3.Name = "groupBox3";
@@ -386,7 +386,7 @@ namespace Keyfile_editor
             this.FunctionNameTB.Name = "FunctionNameTB";
             this.FunctionNameTB.Size = new System.Drawing.Size(330, 20);
             this.FunctionNameTB.TabIndex = 0;
-            this.FunctionNameTB.TextChanged += new System.EventHandler(this.FunctionNameCB_TextChanged);
+            this.FunctionNameTB.TextChanged += new System.EventHandler(this.FunctionNameTB_TextChanged);
             this.FunctionNameTB.KeyDown += new System.Windows.Forms.KeyEventHandler(this.FunctionNameTB_KeyDown);
             this.FunctionNameTB.Leave += new System.EventHandler(this.FunctionNameTB_Leave);
             // 
@@ -413,7 +413,7 @@ namespace Keyfile_editor
             this.Name = "FunctionDialog";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Select Function";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.FunctionDialog_Load);
             this.splitContainer1.Panel1.ResumeLayout(false);
             this.splitContainer1.Panel2.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.splitContainer1)).EndInit();
@@ -434,7 +434,7 @@ namespace Keyfile_editor
 
         #endregion
         private System.Windows.Forms.TextBox LongDescTB;
-        private System.Windows.Forms.TextBox CkcpitIDTB;
+        private System.Windows.Forms.TextBox CockpitIDTB;
         private System.Windows.Forms.TextBox StatusTB;
         private System.Windows.Forms.SplitContainer splitContainer1;
         private System.Windows.Forms.GroupBox groupBox1;

@@ -44,7 +44,7 @@ namespace Keyfile_editor
         /// <summary>
         /// If no caller has started loading, the dialog starts it itself with a null main form.
         /// </summary>
-        private void Form1_Load(object sender, EventArgs e)
+        private void FunctionDialog_Load(object sender, EventArgs e)
         {
             if (WaitHandle == null) BeginInit(null);
         }
@@ -52,7 +52,7 @@ namespace Keyfile_editor
         /// <summary>
         /// Creates the wait handle and the empty reference list, then hands the XML load to
         /// parent.tpm, or to a thread pool manager of its own when there is no main form. The tree
-        /// stays disabled and in BeginUpdate until FinsihInitTreeViewInvoke runs.
+        /// stays disabled and in BeginUpdate until FinishInitTreeViewInvoke runs.
         /// </summary>
         public void BeginInit(Form1 mainfrm)
         {
@@ -78,7 +78,7 @@ namespace Keyfile_editor
             toolTip1.SetToolTip(ViewImageBTN, "Click here to view the image in fullscreen.");
             toolTip1.SetToolTip(VideoBTN, "Click here to view the associated video-file.");
             toolTip1.SetToolTip(URLBTN, "Click here to go to an associated webpage.");
-            toolTip1.SetToolTip(CkcpitIDTB, "This is a associated cockpit-switch.");
+            toolTip1.SetToolTip(CockpitIDTB, "This is a associated cockpit-switch.");
             toolTip1.SetToolTip(StatusTB, "Shows extra info about the status of the function.");
             toolTip1.SetToolTip(OKBTN, "Click here to choose this function.");
             toolTip1.SetToolTip(CancelBTN, "Click here to cancel your selection.");
@@ -118,19 +118,18 @@ namespace Keyfile_editor
             // The root node must already be in the tree before AddNode runs, because AddNode fills
             // Nodes[0] and reads back each child by index.
             AsyncAddTreeNode(new TreeNode(oDocument.DocumentElement.Name), this.treeView1.Nodes);
-            TreeNode Selectednode = new TreeNode();
-            Selectednode = (TreeNode)this.treeView1.Nodes[0]; // We're going to populate the simfunctions node.
+            TreeNode Selectednode = this.treeView1.Nodes[0]; // We're going to populate the simfunctions node.
             AddNode(oDocument.DocumentElement, Selectednode);
 
             AsyncSetExpansion(Selectednode, true);
 
             if (this.treeView1.InvokeRequired)
             {
-                this.treeView1.Invoke(new FinishInitTreeView(FinsihInitTreeViewInvoke));
+                this.treeView1.Invoke(new FinishInitTreeView(FinishInitTreeViewInvoke));
             }
             else
             { 
-                FinsihInitTreeViewInvoke(); 
+                FinishInitTreeViewInvoke(); 
             }
 
             logger.LogLine("Finished populating treeview on thread:" + Thread.CurrentThread.Name);
@@ -142,7 +141,7 @@ namespace Keyfile_editor
         /// Runs on the UI thread. It ends the BeginUpdate started in BeginInit, and then signals
         /// WaitHandle, so waiters see a finished tree.
         /// </summary>
-        private void FinsihInitTreeViewInvoke()
+        private void FinishInitTreeViewInvoke()
         {
             FunctionGroupCB.Sorted = true;
             FunctionGroupCB.Text = "Select category.";
@@ -220,40 +219,40 @@ namespace Keyfile_editor
         {
             if (inXmlNode.HasChildNodes)
             {
-                XmlNode oa;
+                XmlNode xmlChild;
 
                 TreeNode NewTreeNode;
                 XmlNodeList nodeList;
                 nodeList = inXmlNode.ChildNodes;
                 for (int i = 0; i <= nodeList.Count - 1; i++)
                 {
-                    oa = inXmlNode.ChildNodes[i];
-                    if (oa.Name == "Group")
+                    xmlChild = inXmlNode.ChildNodes[i];
+                    if (xmlChild.Name == "Group")
                     {
                         // The Name attribute is required here: if it is missing,
                         // Attributes["Name"] is null and .Value throws.
-                        TreeNode node = new TreeNode(oa.Attributes["Name"].Value, 1, 1);
+                        TreeNode node = new TreeNode(xmlChild.Attributes["Name"].Value, 1, 1);
                         node.StateImageIndex = 0;
                         inTreeNode.Tag = inXmlNode;
                         AsyncAddTreeNode(node, inTreeNode.Nodes);
-                        AsyncAddToCB(FunctionGroupCB, oa.Attributes["Name"].Value);
-                        FunctionGroups.Add(new FunctionGroup(oa.Attributes["Name"].Value, node));
+                        AsyncAddToCB(FunctionGroupCB, xmlChild.Attributes["Name"].Value);
+                        FunctionGroups.Add(new FunctionGroup(xmlChild.Attributes["Name"].Value, node));
                     }
-                    else if (oa.Name == "Function")
+                    else if (xmlChild.Name == "Function")
                     {
-                        TreeNode node = new TreeNode(oa.Attributes["Name"].Value, 1, 1);
+                        TreeNode node = new TreeNode(xmlChild.Attributes["Name"].Value, 1, 1);
                         node.SelectedImageIndex = 1;
                         inTreeNode.Tag = inXmlNode;
                         AsyncAddTreeNode(node, inTreeNode.Nodes);
                     }
                     else throw new Exception("Impossible!");
                     // AddNode has added exactly one child to inTreeNode for each XML child so far,
-                    // so the tree child at index i is the node just created for oa. When
-                    // AddAsyncTreeNode marshals to the UI thread, Invoke blocks until the add is
+                    // so the tree child at index i is the node just created for xmlChild. When
+                    // AsyncAddTreeNode marshals to the UI thread, Invoke blocks until the add is
                     // done, so the node exists by the time it is read here.
-                    NewTreeNode = (TreeNode)inTreeNode.Nodes[i];
+                    NewTreeNode = inTreeNode.Nodes[i];
 
-                    AddNode(oa, NewTreeNode);
+                    AddNode(xmlChild, NewTreeNode);
                 }
             }
             else
@@ -376,9 +375,9 @@ namespace Keyfile_editor
                 }
                 if (AttributeExist("CockpitID", attColl))
                 {
-                    CkcpitIDTB.Text = attColl["CockpitID"].Value;
+                    CockpitIDTB.Text = attColl["CockpitID"].Value;
                 }
-                else { CkcpitIDTB.Text = ""; }
+                else { CockpitIDTB.Text = ""; }
                 if (AttributeExist("Status", attColl))
                 {
                     StatusTB.Text = attColl["Status"].Value;
@@ -426,7 +425,7 @@ namespace Keyfile_editor
                 this.VideoBTN.Enabled = false;
                 url = "";
                 this.URLBTN.Enabled = false;
-                CkcpitIDTB.Text = "";
+                CockpitIDTB.Text = "";
                 StatusTB.Text = "";
 
                 if (e.Node.Text == "Custom")
@@ -442,7 +441,6 @@ namespace Keyfile_editor
                 updatingtb = false;
                 ShortDescTB.Text = "Custom function";
                 LongDescTB.Text = "This is a custom function added by the user. Please edit the CallbackReference.xml file if you want to add it permanently to the reference.";
-                SelectedFunction = null;
                 SelectedFunction = FunctionReferenceList.Find(fref => fref.Name == e.Node.Text);
                 FindBinding(e.Node.Text);
             }
@@ -602,13 +600,13 @@ namespace Keyfile_editor
         }
 
         bool updatingtb = false;
-        private void FunctionNameCB_TextChanged(object sender, EventArgs e)
+        private void FunctionNameTB_TextChanged(object sender, EventArgs e)
         {
             // This is set while the code writes FunctionNameTB itself, so selecting a node does
             // not start a search or pop up the result list.
             if (updatingtb) return;
-            TextBox theCB = (TextBox)sender;
-            string typed = theCB.Text;
+            TextBox theTB = (TextBox)sender;
+            string typed = theTB.Text;
             List<string> found = new List<string>();
 
 
@@ -619,8 +617,8 @@ namespace Keyfile_editor
                 return;
             }
             SearchLB.Items.Clear();
-            SearchLB.Left = theCB.Left + groupBox6.Left;
-            SearchLB.Top = theCB.Top + theCB.Height + 3;
+            SearchLB.Left = theTB.Left + groupBox6.Left;
+            SearchLB.Top = theTB.Top + theTB.Height + 3;
 
             // The first pass matches names that start with the typed text. dif shortens the
             // compared prefix when the name is shorter than the input, so Substring never runs

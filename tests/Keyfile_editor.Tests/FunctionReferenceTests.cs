@@ -38,7 +38,7 @@ namespace Keyfile_editor.Tests
 
             ui.Run(() => dialog.treeView1.SelectedNode = form.fd.FunctionReferenceList.Find(f => f.Name == "SimToggleAutopilot").TreeNode);
             Assert.Equal("Ckpit-Autopilot", ui.Run(() => dialog.Controls.Find("ShortDescTB", true)[0].Text));
-            Assert.Equal("1076", ui.Run(() => dialog.Controls.Find("CkcpitIDTB", true)[0].Text));
+            Assert.Equal("1076", ui.Run(() => dialog.Controls.Find("CockpitIDTB", true)[0].Text));
             Assert.Equal("A", ui.Run(() => ((ComboBox)dialog.Controls.Find("AssignedToCB", true)[0]).Text));
 
             ui.Run(() =>
