@@ -3,7 +3,6 @@ namespace Keyfile_editor
     using System;
     using System.Collections.Generic;
     using System.Threading;
-    using System.Windows.Forms;
 
     public class ThreadPoolManager
     {
@@ -36,11 +35,11 @@ namespace Keyfile_editor
 
         public class Worker
         {
-            private ManualResetEvent _FinishedARE = new ManualResetEvent(false);
+            private ManualResetEvent _FinishedEvent = new ManualResetEvent(false);
             private bool _finished;
             private object _ReturnObject;
             private bool _started;
-            private ManualResetEvent _StartedARE = new ManualResetEvent(false);
+            private ManualResetEvent _StartedEvent = new ManualResetEvent(false);
             private Thread _ThreadInstance;
             private string _ThreadName;
 
@@ -54,17 +53,17 @@ namespace Keyfile_editor
             /// </summary>
             public Worker(string Name, WorkDelegate wd, object state, Form1.Logger logger)
             {
-                this._FinishedARE.Reset();
+                this._FinishedEvent.Reset();
                 ThreadPool.QueueUserWorkItem(new WaitCallback(this.BeginWork), new object[] { Name, wd, state, logger });
             }
 
             private void BeginWork(object o)
             {
-                object[] objArray = (object[]) o;
-                this._ThreadName = (string) objArray[0];
-                WorkDelegate delegate2 = (WorkDelegate) objArray[1];
-                object obj2 = objArray[2];
-                Form1.Logger logger = (Form1.Logger) objArray[3];
+                object[] args = (object[]) o;
+                this._ThreadName = (string) args[0];
+                WorkDelegate work = (WorkDelegate) args[1];
+                object state = args[2];
+                Form1.Logger logger = (Form1.Logger) args[3];
                 logger.LogLine(this._ThreadName + " worker starting.");
                 this._ThreadInstance = Thread.CurrentThread;
                 // The pool thread is named only when not running on Mono, and only once: setting
@@ -77,19 +76,19 @@ namespace Keyfile_editor
                 this._started = true;
                 // This signal is set before the delegate runs, so ThreadInstance never has to wait
                 // for the work itself to finish.
-                this._StartedARE.Set();
+                this._StartedEvent.Set();
                 try
                 {
-                    this._ReturnObject = delegate2(obj2);
+                    this._ReturnObject = work(state);
                     logger.LogLine(this._ThreadName + " worker have returned.");
                 }
                 catch (Exception exception)
                 {
                     logger.LogLine(this._ThreadName + " worker threw exception.");
-                    CrashReport.ReportCrash(exception, "Worker: " + this._ThreadName, new object[] { this }, (Form) null, true);
+                    CrashReport.ReportCrash(exception, "Worker: " + this._ThreadName, new object[] { this }, null, true);
                 }
                 this._finished = true;
-                this._FinishedARE.Set();
+                this._FinishedEvent.Set();
             }
 
             public object ReturnObject
@@ -100,7 +99,7 @@ namespace Keyfile_editor
                     {
                         // The event is set once and stays set, so every reader waiting here
                         // returns when the work has finished.
-                        this._FinishedARE.WaitOne();
+                        this._FinishedEvent.WaitOne();
                     }
                     return this._ReturnObject;
                 }
@@ -112,7 +111,7 @@ namespace Keyfile_editor
                 {
                     if (!this._started)
                     {
-                        this._StartedARE.WaitOne();
+                        this._StartedEvent.WaitOne();
                     }
                     return this._ThreadInstance;
                 }
