@@ -360,10 +360,8 @@ namespace Keyfile_editor
                 {
                     LineNum++;
                     var fixedline = line.Replace("\n", "").Replace("\r", "");
-                    // Splitting on both spaces and quotes gives the tokens used for display. The
-                    // second split on quotes alone is not used further down.
+                    // Splitting on both spaces and quotes gives the tokens used for display.
                     var parsedstring = fixedline.Split(new[] { " ", "\"" }, StringSplitOptions.RemoveEmptyEntries);
-                    var commentTest = fixedline.Split(new[] { "\"" }, StringSplitOptions.None);
 
                     if (fixedline != " " && fixedline != "" && parsedstring.Length > 0)
                     {
@@ -371,11 +369,11 @@ namespace Keyfile_editor
 
                         // Safe to index: the condition above guarantees at least one non-empty
                         // token.
-                        char firstChar = parsedstring[0].ToCharArray()[0];
+                        char firstChar = parsedstring[0][0];
 
                         // Comment lines are kept word for word as rows, so saving writes them back
                         // unchanged.
-                        if (parsedstring[0].ToString().StartsWith("//") || parsedstring[0].ToString().StartsWith("#"))
+                        if (parsedstring[0].StartsWith("//") || parsedstring[0].StartsWith("#"))
                         {
                             KeyfileRowList.Add(new KeyfileRow.CommentRow(fixedline));
 
@@ -510,7 +508,7 @@ namespace Keyfile_editor
                                         kfb.PushOrRelease.ToString(),
                                         kfb.IsButtonOrPOV.ToString(),
                                         kfb.POVDirection.ToString(),
-                                        kfb.DXHexadecimalValue2.ToString()}, curGroup, kfb,0);
+                                        kfb.DXHexadecimalValue2}, curGroup, kfb,0);
 
                                     BoundDXCount.IncreaseCount();
                                 }
@@ -620,7 +618,7 @@ namespace Keyfile_editor
             }
         }
 
-        private void an()
+        private void ReapplyDeclutter()
         {
             mainform.declutterToolStripMenuItem_CheckStateChanged(mainform.declutterToolStripMenuItem, null);
         } 
@@ -761,20 +759,20 @@ namespace Keyfile_editor
 
                             alreadymarked.AddRange(result);
                             var ret = new StringBuilder();
-                            foreach (var ror in result)
+                            foreach (var member in result)
                             {
-                                KeyfileBinding rob = (KeyfileBinding)ror;
+                                KeyfileBinding conflicting = (KeyfileBinding)member;
                                 // The binding column is turned tomato red while keeping its text.
-                                ListViewSubChange(rob.ListViewItem, rob.ListViewItem.SubItems[2], rob.ListViewItem.SubItems[2].Text, Color.Tomato);
+                                ListViewSubChange(conflicting.ListViewItem, conflicting.ListViewItem.SubItems[2], conflicting.ListViewItem.SubItems[2].Text, Color.Tomato);
 
                                 // Each member gets the whole group, itself included.
-                                rob.InConflictWith = result.ConvertAll(r => (KeyfileBinding)r);
+                                conflicting.InConflictWith = result.ConvertAll(r => (KeyfileBinding)r);
                                 // The row number given is the index in KeyfileRowList, counted
                                 // from 0 and including comment rows, not the line number in the
                                 // file.
-                                ret.AppendLine(rob.SIMFunction + " - " + rob.DeviceBinding.GetBindingName() + " (row " + KeyfileRowList.IndexOf(rob) + ")");
-                               conflicted.Add(rob);
-                                logger.LogLine("Conflicted added: " + rob.SIMFunction + " - " +  rob.DeviceBinding.GetBindingName() + " in list " + temp.SIMFunction + " - " + temp.DeviceBinding.GetBindingName());
+                                ret.AppendLine(conflicting.SIMFunction + " - " + conflicting.DeviceBinding.GetBindingName() + " (row " + KeyfileRowList.IndexOf(conflicting) + ")");
+                               conflicted.Add(conflicting);
+                                logger.LogLine("Conflicted added: " + conflicting.SIMFunction + " - " +  conflicting.DeviceBinding.GetBindingName() + " in list " + temp.SIMFunction + " - " + temp.DeviceBinding.GetBindingName());
                             }
                             // The matching device control's function column is marked as well.
                             temp.DeviceBinding.GetListViewItem().SubItems[4].BackColor = Color.Tomato;
@@ -895,7 +893,7 @@ namespace Keyfile_editor
                                         kb.PushOrRelease.ToString(),
                                         kb.IsButtonOrPOV.ToString(),
                                         kb.POVDirection.ToString(),
-                                        kb.DXHexadecimalValue2.ToString()}, curGroup,kb,0);
+                                        kb.DXHexadecimalValue2}, curGroup,kb,0);
 
                     }
                     else
@@ -1091,31 +1089,31 @@ namespace Keyfile_editor
                                     // combination keys, by hex code and modifier.
                                     string targethex = kb.ComboKeyboardKeyAsHex;
                                     KeyfileBinding.KeyboardModifier targetmod = kb.ComboModifier;
-                                    KeyfileBinding temp2 = null;
+                                    KeyfileBinding comboKey = null;
                                     if (jw.CombinationKeys != null)
-                                        temp2 = jw.CombinationKeys.Find(item => (
+                                        comboKey = jw.CombinationKeys.Find(item => (
                                      item.KeyboardKeyAsHex == targethex && item.KeyModifier == targetmod));
-                                    if (temp2 != null)
+                                    if (comboKey != null)
                                     {
                                         // A combination key found in the list must already be
                                         // linked to a device. If not, an exception stops this.
-                                        if (temp2.DeviceBinding == null) throw new Exception("Combination key not marked!");
-                                        kb.BindingName = temp2.DeviceBinding.GetBindingName() + " -> " + adb.GetBindingName();
+                                        if (comboKey.DeviceBinding == null) throw new Exception("Combination key not marked!");
+                                        kb.BindingName = comboKey.DeviceBinding.GetBindingName() + " -> " + adb.GetBindingName();
                                         ListViewSubChange(lvi, lvi.SubItems[2], kb.BindingName, Color.LightGreen);
-                                        kb.ComboDeviceBinding = temp2.DeviceBinding;
-                                        kb.ComboKeyfileBinding = temp2;
+                                        kb.ComboDeviceBinding = comboKey.DeviceBinding;
+                                        kb.ComboKeyfileBinding = comboKey;
                                         kb.DeviceBinding = adb;
                                         logger.LogLine("Combo marked: " + kb.SIMFunction + " - " + kb.DeviceBinding.GetBindingName());
                                         FoundThisItemAsAlreadySet = true;
                                     }
                                     else
                                     {
-                                        string targetmodififer = ((int)targetmod).ToString();
+                                        string targetmodifier = ((int)targetmod).ToString();
 
                                         // A throwaway binding is built only so its key can be
                                         // named with GetKeyName. It is never added to the keyfile.
                                         KeyfileBinding NewMissingComboBinding
-                                            = new KeyfileBinding("NOTHING -1 0 0X" + targethex + " " + targetmodififer + " 0 0 -1 \"\"");
+                                            = new KeyfileBinding("NOTHING -1 0 0X" + targethex + " " + targetmodifier + " 0 0 -1 \"\"");
 
                                         kb.BindingName = GetKeyName(NewMissingComboBinding) + " -> " + adb.GetBindingName();
                                         ListViewSubChange(lvi, lvi.SubItems[2], kb.BindingName, Color.OrangeRed);
@@ -1267,7 +1265,7 @@ namespace Keyfile_editor
             else
             {
 
-                var val = Convert.ToInt32(parsedstring[1]);
+                Convert.ToInt32(parsedstring[1]);
                 // With seven tokens or fewer, tokens 1, 3 and 4 are used. Fewer than five tokens
                 // throws IndexOutOfRangeException.
                 ret = string.Format("{0} -1 {1} {2} 0x0 0", parsedstring[1], parsedstring[3], parsedstring[4]);
