@@ -48,7 +48,6 @@ namespace Keyfile_editor
         {
             int xPos = e.MarginBounds.Left;
             int yPos = e.MarginBounds.Top;
-            SolidBrush blackBrush = new SolidBrush(Color.Black);
             int commentcont = 0;
 
             Font myFont = new Font("Arial", 16);
@@ -57,14 +56,14 @@ namespace Keyfile_editor
             SolidBrush whiteB = new SolidBrush(Color.White);
 
             Font CommentFont = new Font("Times New Roman", 10);
-            SolidBrush whi2TB = new SolidBrush(Color.White);
+            SolidBrush whiteTextB = new SolidBrush(Color.White);
             Pen blackPen2 = new Pen(Color.Black);
             SolidBrush commenthead = new SolidBrush(Color.Gray);
 
             Font RowFont = new Font("Verdana", 8);
             SolidBrush Rowblack3 = new SolidBrush(Color.Black);
             Pen blackpen3 = new Pen(Color.Black);
-            SolidBrush BWhitw3 = new SolidBrush(Color.White);
+            SolidBrush BWhite3 = new SolidBrush(Color.White);
             SolidBrush BGrey3 = new SolidBrush(Color.LightGray);
 
             float width = e.MarginBounds.Width;
@@ -84,14 +83,14 @@ namespace Keyfile_editor
             {
                 // The index advances before the row is drawn. A row that crosses the bottom margin
                 // is therefore finished on this page, and the next page starts after it.
-                KeyfileRow lastElementToPrint = listtoprint[linesPrinted++];
-                if (lastElementToPrint == null)
+                KeyfileRow rowToPrint = listtoprint[linesPrinted++];
+                if (rowToPrint == null)
                 {
                     return;
                 }
                 // Dispatch is on the exact runtime type name. Any other row type takes up no space
                 // and prints nothing.
-                switch (lastElementToPrint.GetType().Name)
+                switch (rowToPrint.GetType().Name)
                 {
                     case "KeyfileBinding":
                         //only print the comments as one block in a grey box, ok
@@ -108,17 +107,17 @@ namespace Keyfile_editor
                             {
                                 // lineHeight / comments.Count equals one font height and si starts
                                 // at -1, so rows land at startY, startY+15, startY+30.
-                                int ycomyent = startYCommentBlock + (lineHeight / comments.Count) + si++ * CommentFont.Height;
-                                e.Graphics.DrawString(string.Format("{0}", Row), CommentFont, whi2TB, xPos + 2, ycomyent);
+                                int yComment = startYCommentBlock + (lineHeight / comments.Count) + si++ * CommentFont.Height;
+                                e.Graphics.DrawString(string.Format("{0}", Row), CommentFont, whiteTextB, xPos + 2, yComment);
                             }
 
                             commentcont = 0;
                             comments = new List<string>();
 
                         }
-                        KeyfileBinding kb = (KeyfileBinding)lastElementToPrint;
+                        KeyfileBinding kb = (KeyfileBinding)rowToPrint;
                         string bindstring = "";
-                        string functiondescription = kb.SIMFunction;
+                        string functionName = kb.SIMFunction;
                          string fncdescription = "";
                          // search in all the functionsion the reference 
                             FunctionReference fref = fd.FunctionReferenceList.Find(fr => fr.Name.ToUpper() == kb.SIMFunction.ToUpper());
@@ -141,10 +140,10 @@ namespace Keyfile_editor
                                         break;
                                 case KeyfileBinding.BindingType.JoystickButton :
                                         // DirectXButton is zero-based, so button 0 prints as #1.
-                                        if (ShowUnconnected) bindstring = string.Format("(Joystick button #{0})", (int)kb.DirectXButton + 1);
+                                        if (ShowUnconnected) bindstring = string.Format("(Joystick button #{0})", kb.DirectXButton + 1);
                                         break;
                                 case KeyfileBinding.BindingType.JoystickPOV :
-                                        if (ShowUnconnected) bindstring = string.Format("(POV #{0} {1})", (int)kb.DirectXButton + 1, kb.POVDirection);
+                                        if (ShowUnconnected) bindstring = string.Format("(POV #{0} {1})", kb.DirectXButton + 1, kb.POVDirection);
                                         break;
                                 case KeyfileBinding.BindingType.Unassigned:
                                         if (ShowUnassigned) bindstring = "Unassigned";
@@ -159,16 +158,16 @@ namespace Keyfile_editor
                         if (bindstring == "") break;
                         // This is a quarter of the width, and the columns take 1, 2 and 1
                         // quarters. A width of 600 gives 150, 300 and 150.
-                        int oneThird = e.MarginBounds.Width/4;
+                        int oneQuarter = e.MarginBounds.Width/4;
 
-                        SizeF sizeRow1 = e.Graphics.MeasureString(functiondescription, RowFont, oneThird);
+                        SizeF sizeRow1 = e.Graphics.MeasureString(functionName, RowFont, oneQuarter);
                         int onerowSize = (int)sizeRow1.Height; // default size
 
 
-                        SizeF sizeRow2 = e.Graphics.MeasureString(fncdescription, RowFont, oneThird*2);
+                        SizeF sizeRow2 = e.Graphics.MeasureString(fncdescription, RowFont, oneQuarter*2);
                         int tworowsize = (int)sizeRow2.Height;
 
-                        int threerowsize = (int)e.Graphics.MeasureString(bindstring, RowFont, oneThird).Height;
+                        int threerowsize = (int)e.Graphics.MeasureString(bindstring, RowFont, oneQuarter).Height;
 
                         // The row is as tall as the tallest wrapped column, so no cell's text is
                         // clipped.
@@ -177,34 +176,33 @@ namespace Keyfile_editor
 
 
 
-                        Size proposedSize = new Size(oneThird, Int32.MaxValue);
+                        Size proposedSize = new Size(oneQuarter, Int32.MaxValue);
                         Graphics windowGraphics = mainform.CreateGraphics();
                         var FullSize = TextRenderer.MeasureText(windowGraphics, fncdescription, RowFont, proposedSize, TextFormatFlags.WordBreak);
                         windowGraphics.Dispose();
                         TextRenderer.MeasureText(fncdescription, RowFont, proposedSize);
-                        int rowHeight = yPos;
                         if (alternate) {
-                            e.Graphics.FillRectangle(BGrey3, xPos, rowHeight, e.MarginBounds.Width - blackpen3.Width, onerowSize);
+                            e.Graphics.FillRectangle(BGrey3, xPos, yPos, e.MarginBounds.Width - blackpen3.Width, onerowSize);
                             alternate = false;
                         } else {
-                            e.Graphics.FillRectangle(BWhitw3, xPos, rowHeight, e.MarginBounds.Width, onerowSize);
+                            e.Graphics.FillRectangle(BWhite3, xPos, yPos, e.MarginBounds.Width, onerowSize);
                             alternate = true;
                         }
 
-                        Rectangle functionplace = new Rectangle(xPos, rowHeight, oneThird, onerowSize);
-                        Rectangle fulldescr = new Rectangle(xPos+ oneThird, rowHeight, oneThird * 2, onerowSize);
-                        Rectangle bindstr = new Rectangle(xPos + oneThird*3, rowHeight, oneThird + ((int)blackpen3.Width * 2), onerowSize);
+                        Rectangle functionplace = new Rectangle(xPos, yPos, oneQuarter, onerowSize);
+                        Rectangle fulldescr = new Rectangle(xPos+ oneQuarter, yPos, oneQuarter * 2, onerowSize);
+                        Rectangle bindstr = new Rectangle(xPos + oneQuarter*3, yPos, oneQuarter + ((int)blackpen3.Width * 2), onerowSize);
                         e.Graphics.DrawRectangle(blackpen3, functionplace);
                         e.Graphics.DrawRectangle(blackpen3, fulldescr);
                         e.Graphics.DrawRectangle(blackpen3, bindstr);
-                        e.Graphics.DrawString(string.Format("{0}", functiondescription), RowFont, Rowblack3, functionplace			);
+                        e.Graphics.DrawString(string.Format("{0}", functionName), RowFont, Rowblack3, functionplace			);
                         e.Graphics.DrawString(string.Format("{0}", fncdescription), RowFont, Rowblack3, fulldescr );
                         e.Graphics.DrawString(string.Format("{0}", bindstring), RowFont, Rowblack3, bindstr );
                         yPos = yPos + onerowSize;
                         break;
                     case "CommentRow":
                         commentcont++;
-                        KeyfileRow.CommentRow comment = (KeyfileRow.CommentRow)lastElementToPrint;
+                        KeyfileRow.CommentRow comment = (KeyfileRow.CommentRow)rowToPrint;
                         // Every '/' and '#' in the text is removed, not only the leading comment
                         // marker.
                         comments.Add(comment.RawText.Replace("/", "").Replace("#", "").Trim());
