@@ -259,18 +259,18 @@ namespace Keyfile_editor
             ProcessThreadCollection threads = thisProcess.Threads;
             DateTime startTime;
             TimeSpan cpuTime;
-            int priorityLvel;
+            int priorityLevel;
             System.Diagnostics.ThreadState state;
             foreach (ProcessThread thread in threads)
             {
                 startTime = thread.StartTime;
                 cpuTime = thread.TotalProcessorTime;
-                priorityLvel = thread.BasePriority;
+                priorityLevel = thread.BasePriority;
                 state = thread.ThreadState;
                 sb.AppendFormat("Thread:  {0}\r\n", thread.Id);
                 sb.AppendFormat("    Started: {0}\r\n", startTime.ToString());
                 sb.AppendFormat("    CPU time: {0}\r\n", cpuTime);
-                sb.AppendFormat("    Priority: {0}\r\n", priorityLvel);
+                sb.AppendFormat("    Priority: {0}\r\n", priorityLevel);
                 sb.AppendFormat("    Thread state: {0}\r\n\r\n", state.ToString());
             }
             return sb.ToString();
