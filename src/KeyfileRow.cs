@@ -31,7 +31,7 @@ namespace Keyfile_editor
 			// than add them.
 			if(RawText != " " && RawText != "")
 			{
-				char FirstChar =RawText.ToCharArray()[0];
+				char FirstChar =RawText[0];
 				// Lines starting with '#', '/' or a carriage return become comments; only the
 				// first character decides.
 				if(FirstChar == '#' || Convert.ToInt32(FirstChar) == 13 || FirstChar == '/')	//"13" is Chr(13)  
