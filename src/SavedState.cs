@@ -15,11 +15,11 @@ namespace Keyfile_editor
     [Serializable]
     public class SavedState
     {
+        public string Timestamp;
         /// <summary>
         /// Holds the full row list, comment rows included, so a restore can rebuild both the
         /// headings and the bindings.
         /// </summary>
-        public string Timestamp;
         public List<KeyfileRow> KeyfileRowList;
         
     }
