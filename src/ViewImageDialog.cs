@@ -29,13 +29,13 @@ namespace Keyfile_editor
             this.pictureBox1.Dock = DockStyle.Fill;
             this.pictureBox1.Location = new System.Drawing.Point(0, 0);
             this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new Size(0x124, 0x10a);
+            this.pictureBox1.Size = new Size(292, 266);
             this.pictureBox1.SizeMode = PictureBoxSizeMode.AutoSize;
             this.pictureBox1.TabIndex = 0;
             this.pictureBox1.TabStop = false;
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x124, 0x10a);
+            base.ClientSize = new Size(292, 266);
             base.Controls.Add(this.pictureBox1);
             base.Name = "ViewImageDialog";
             this.Text = "View Image Dialog";
